@@ -235,13 +235,13 @@ namespace DigitalClockColors
 			// font.
 			factorScreen = Screen.PrimaryScreen.Bounds.Width/800.0 ;
 			this.Maximize();
-			path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+			path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
             string[] pathAr;
-            // The path begins with a backslash, so element 0 is empty and element 1 is the top
+            // The path begins with a separator (a backslash on the handheld), so element 0 is empty and element 1 is the top
             // folder. For example, "\Program Files\App" gives "", "Program Files", "App". In that
             // case settings and fonts are taken from \Storage Card.
-            pathAr = path.Split('\\');
+            pathAr = path.Split(Path.DirectorySeparatorChar);
             if (pathAr[1] == "Program Files")
                 path = @"\Storage Card";
             pathAr = null;
