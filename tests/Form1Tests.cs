@@ -108,5 +108,21 @@ namespace DigitalClockColors.Tests
 			}
 			finally { End(form); }
 		}
+
+		[Fact]
+		public void ClickOnTheHintTextOpensTheOptions()
+		{
+			Form1 form = Start(null);
+			try
+			{
+				Label label2 = Find<Label>(form, "label2");
+				Assert.True(label2.Visible);
+				Cursor.Position = label2.PointToScreen(new Point(label2.Width / 2, label2.Height / 2));
+				Click(label2);
+				Assert.False(label2.Visible);
+				Assert.True(Find<CheckBox>(form, "checkBox1").Visible);
+			}
+			finally { End(form); }
+		}
 	}
 }

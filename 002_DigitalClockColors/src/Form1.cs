@@ -68,6 +68,8 @@ namespace DigitalClockColors
 			InitializeComponent();
 
 			this.Click += new EventHandler(this.Form1_Click);
+			// A click on the hint's text would stop at the label; the form decides where it lies.
+			this.label2.Click += new EventHandler(this.Form1_Click);
 		}
 
 		/// <summary>
