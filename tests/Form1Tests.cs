@@ -5,7 +5,6 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using DigitalClockColors;
 using Xunit;
 
 // Every test shares the settings file beside the exe, so they run one at a time.
