@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -86,6 +87,38 @@ namespace DigitalClockColors.Tests
 		{
 			Cursor.Position = form.PointToScreen(new Point(x, y));
 			Call(form, "Form1_Click");
+		}
+
+		// Xlib, to put up a window of the handheld task bar's class for the stand-in to find.
+		[DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
+		[DllImport("libX11.so.6")] private static extern IntPtr XDefaultRootWindow(IntPtr display);
+		[DllImport("libX11.so.6")] private static extern IntPtr XCreateSimpleWindow(IntPtr display, IntPtr parent, int x, int y, uint width, uint height, uint border, UIntPtr borderColour, UIntPtr background);
+		[DllImport("libX11.so.6")] private static extern int XSetClassHint(IntPtr display, IntPtr window, string[] nameAndClass);
+		[DllImport("libX11.so.6")] private static extern int XMapWindow(IntPtr display, IntPtr window);
+		[DllImport("libX11.so.6")] private static extern int XSync(IntPtr display, bool discard);
+		[DllImport("libX11.so.6")] private static extern int XGetWindowAttributes(IntPtr display, IntPtr window, out XWindowAttributes attributes);
+		[DllImport("libX11.so.6")] private static extern int XCloseDisplay(IntPtr display);
+
+		[StructLayout(LayoutKind.Sequential)]
+		private struct XWindowAttributes
+		{
+			public int x, y, width, height, borderWidth, depth;
+			public IntPtr visual, root;
+			public int windowClass, bitGravity, winGravity, backingStore;
+			public UIntPtr backingPlanes, backingPixel;
+			public int saveUnder;
+			public IntPtr colormap;
+			public int mapInstalled, mapState;
+			public IntPtr allEventMasks, yourEventMask, doNotPropagateMask;
+			public int overrideRedirect;
+			public IntPtr screen;
+		}
+
+		private static bool Shown(IntPtr display, IntPtr window)
+		{
+			XWindowAttributes attributes;
+			XGetWindowAttributes(display, window, out attributes);
+			return attributes.mapState != 0;
 		}
 
 		[Fact]
@@ -345,15 +378,26 @@ namespace DigitalClockColors.Tests
 		}
 
 		[Fact]
-		public void ClickOutsideTheAreaStops()
+		public void ClickOutsideTheAreaStopsAndShowsTheTaskBarAgain()
 		{
+			IntPtr display = XOpenDisplay(null);
+			IntPtr taskBar = XCreateSimpleWindow(display, XDefaultRootWindow(display), 0, 600, 480, 40, 0, UIntPtr.Zero, UIntPtr.Zero);
+			XSetClassHint(display, taskBar, new string[] { "taskbar", "HHTaskBar" });
+			XMapWindow(display, taskBar);
+			XSync(display, false);
 			Form1 form = Start("0,0,1,1,0,0,255,200,50");
 			try
 			{
+				Assert.False(Shown(display, taskBar));
 				ClickAt(form, form.Width - 5, form.Height - 5);
 				Assert.True(form.IsDisposed);
+				Assert.True(Shown(display, taskBar));
 			}
-			finally { End(form); }
+			finally
+			{
+				End(form);
+				XCloseDisplay(display);
+			}
 		}
 	}
 }

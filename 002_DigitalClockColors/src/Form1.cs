@@ -79,6 +79,8 @@ namespace DigitalClockColors
 		{
 			if( disposing )
 			{
+				// Maximize hid the handheld's task bar; it is shown again (5 is SW_SHOW) as the clock goes.
+				ShowWindow(FindWindow("HHTaskBar", null), 5);
 				if (components != null) 
 				{
 					components.Dispose();
@@ -232,7 +234,8 @@ namespace DigitalClockColors
 
 		private void Form1_Load(object sender, System.EventArgs e)
 		{
-			Graphics g =Graphics.FromImage(new Bitmap(this.Width,this.Height));
+			Bitmap bitmap = new Bitmap(this.Width,this.Height);
+			Graphics g =Graphics.FromImage(bitmap);
 			// Scale is relative to an 800 px wide screen: 480 wide gives 0.6 and a 72 pt clock
 			// font.
 			factorScreen = Screen.PrimaryScreen.Bounds.Width/800.0 ;
@@ -393,6 +396,8 @@ namespace DigitalClockColors
 										checkBox2.Checked.GetHashCode() * green * 9/10,
 										checkBox3.Checked.GetHashCode() * blue * 9/10);
 			label2.BackColor = checkBox4.BackColor;
+			g.Dispose();
+			bitmap.Dispose();
 
 			timer1.Enabled = true;
 			timerTime.Enabled = true;
@@ -403,23 +408,23 @@ namespace DigitalClockColors
 		{
 			if (checkBox4.Visible && checkBox4.Bounds.Contains(PointToClient( Control.MousePosition)) )
 			{	if ( checkBox4.Checked ) 	checkBox4.Checked = false ; 
-				if (!checkBox4.Checked ) 	checkBox4.Checked = true ;}
+				else checkBox4.Checked = true ;}
 			
 			if (checkBox1.Visible && checkBox1.Bounds.Contains(PointToClient( Control.MousePosition)) )
 			{	if ( checkBox1.Checked ) 	checkBox1.Checked = false ; 
-				if (!checkBox1.Checked ) 	checkBox1.Checked = true ;}
+				else checkBox1.Checked = true ;}
 
 			if (checkBox2.Visible && checkBox2.Bounds.Contains(PointToClient( Control.MousePosition)) )
 			{	if ( checkBox2.Checked ) 	checkBox2.Checked = false ; 
-				if (!checkBox2.Checked ) 	checkBox2.Checked = true ;}
+				else checkBox2.Checked = true ;}
 
 			if (checkBox3.Visible && checkBox3.Bounds.Contains(PointToClient( Control.MousePosition)) )
 			{	if ( checkBox3.Checked ) 	checkBox3.Checked = false ; 
-				if (!checkBox3.Checked ) 	checkBox3.Checked = true ;}
+				else checkBox3.Checked = true ;}
 
 			if (checkBox5.Visible && checkBox5.Bounds.Contains(PointToClient( Control.MousePosition)) )
 			{	if ( checkBox5.Checked ) 	checkBox5.Checked = false ; 
-				if (!checkBox5.Checked ) 	checkBox5.Checked = true ;}
+				else checkBox5.Checked = true ;}
 
 			// Clicks inside the top-left area step from the hint to the options, then hide them or
 			// the scroll bar, then show the options again. Any click outside closes the form. Each
@@ -549,6 +554,7 @@ namespace DigitalClockColors
 															Convert.ToInt32(label1.Width + 2*penSize + pen[j].Width*(1 + 2 * step ) - 2 ), 
 															Convert.ToInt32(label1.Height + 2*penSize + pen[j].Width*(1 + 2 * step )  - 2 ));
 				gfxLabel.DrawRectangle(pen[j],rect[j]);
+				pen[j].Dispose();
 				System.Threading.Thread.Sleep(2);
 			}
 
@@ -562,7 +568,8 @@ namespace DigitalClockColors
 					SizeF HHSize_HH_and_colon = gfxLabel.MeasureString(HH, drawFont2);
 					SizeF HHSize_colon = gfxLabel.MeasureString(" : ", drawFont2);
 					SizeF HHSize_mm = gfxLabel.MeasureString(mm, drawFont2);
-					gfx.FillRectangle(new SolidBrush(Color.FromArgb(checkBox1.Checked.GetHashCode() * red ,checkBox2.Checked.GetHashCode() * green ,checkBox3.Checked.GetHashCode() * blue)),label1.Bounds);
+					using (SolidBrush panelBrush = new SolidBrush(Color.FromArgb(checkBox1.Checked.GetHashCode() * red ,checkBox2.Checked.GetHashCode() * green ,checkBox3.Checked.GetHashCode() * blue)))
+						gfx.FillRectangle(panelBrush,label1.Bounds);
 					// Each part is drawn twice: black first, then light grey shifted
 					// 5*factorScreen left and down over it. Hours end at the colon's left edge and
 					// minutes start at its right edge.
@@ -585,6 +592,7 @@ namespace DigitalClockColors
 														Convert.ToInt32(label1.Width + 2*j), 
 														Convert.ToInt32(label1.Height + 2 * j));
 						gfx.DrawRectangle(pen[j],rect[j]);
+						pen[j].Dispose();
 					}
 
 					for (int j=1; j < numBorders ; j++)
@@ -597,6 +605,7 @@ namespace DigitalClockColors
 															Convert.ToInt32(label1.Width + 2*penSize + pen[j].Width*(1 + 2 * step ) - 2 ), 
 															Convert.ToInt32(label1.Height + 2*penSize + pen[j].Width*(1 + 2 * step )  - 2 ));
 						gfx.DrawRectangle(pen[j],rect[j]);
+						pen[j].Dispose();
 					
 					}
 					gfxLabel.DrawImage (offScreenBitmap,0,0);
