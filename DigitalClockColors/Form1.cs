@@ -253,17 +253,17 @@ namespace DigitalClockColors
 			
 			try
 			{
-                AddFontResource(@path + @"\subdirectories\fonts\Tahoma-13.fnt");
-                AddFontResource(@path + @"\subdirectories\fonts\Tahoma-20.fnt");
-                AddFontResource(@path + @"\subdirectories\fonts\Kornucopia-100.fnt");
-                AddFontResource(@path + @"\subdirectories\fonts\Kornucopia-120.fnt");
+                AddFontResource(path + @"\subdirectories\fonts\Tahoma-13.fnt");
+                AddFontResource(path + @"\subdirectories\fonts\Tahoma-20.fnt");
+                AddFontResource(path + @"\subdirectories\fonts\Kornucopia-100.fnt");
+                AddFontResource(path + @"\subdirectories\fonts\Kornucopia-120.fnt");
 			}
 			
 			catch{}
 
             try
             {
-                AddFontResource(@path + @"\subdirectories\fonts\KORN.TTF");
+                AddFontResource(path + @"\subdirectories\fonts\KORN.TTF");
             }
 
             catch{}
@@ -561,7 +561,6 @@ namespace DigitalClockColors
 				using (Bitmap offScreenBitmap = new Bitmap(this.Width,this.Height))
 				using (Graphics gfx = Graphics.FromImage(offScreenBitmap))
 				{
-					SizeF HHSize = gfxLabel.MeasureString(HH + " : " + mm, drawFont2);
 					// This measures the height of all digits, so the vertical position does not
 					// depend on the time shown.
 					SizeF numSize = gfxLabel.MeasureString("1234567890", drawFont2);
@@ -579,18 +578,18 @@ namespace DigitalClockColors
 					// 0.83.
 					gfx.DrawString(" : ", drawFont2, drawBrush,  new RectangleF((Screen.PrimaryScreen.WorkingArea.Width-(HHSize_colon.Width))/2,(Screen.PrimaryScreen.WorkingArea.Height-((numSize.Height*87.0f)/100))/2,HHSize_colon.Width,HHSize_colon.Height));
 					gfx.DrawString(" : ", drawFont2, drawBrush2,  new RectangleF((Screen.PrimaryScreen.WorkingArea.Width-(HHSize_colon.Width))/2-(int)(5*factorScreen),(Screen.PrimaryScreen.WorkingArea.Height-((numSize.Height*87.0f)/100))/2+(int)(5*factorScreen),HHSize_colon.Width,HHSize_colon.Height));
-					gfx.DrawString(mm.ToString(), drawFont2,drawBrush, new RectangleF((Screen.PrimaryScreen.WorkingArea.Width+(HHSize_colon.Width))/2,(Screen.PrimaryScreen.WorkingArea.Height-(numSize.Height*83.0f)/100)/2,HHSize_mm.Width,HHSize_mm.Height));
-					gfx.DrawString(mm.ToString(), drawFont2,drawBrush2, new RectangleF((Screen.PrimaryScreen.WorkingArea.Width+(HHSize_colon.Width))/2-(int)(5*factorScreen),(Screen.PrimaryScreen.WorkingArea.Height-(numSize.Height*83.0f)/100)/2+(int)(5*factorScreen),HHSize_mm.Width,HHSize_mm.Height));
+					gfx.DrawString(mm, drawFont2,drawBrush, new RectangleF((Screen.PrimaryScreen.WorkingArea.Width+(HHSize_colon.Width))/2,(Screen.PrimaryScreen.WorkingArea.Height-(numSize.Height*83.0f)/100)/2,HHSize_mm.Width,HHSize_mm.Height));
+					gfx.DrawString(mm, drawFont2,drawBrush2, new RectangleF((Screen.PrimaryScreen.WorkingArea.Width+(HHSize_colon.Width))/2-(int)(5*factorScreen),(Screen.PrimaryScreen.WorkingArea.Height-(numSize.Height*83.0f)/100)/2+(int)(5*factorScreen),HHSize_mm.Width,HHSize_mm.Height));
 					for (int j=0; j< penSize+1 ; j++)
 					{
 						// This draws 21 one-pixel rings outward from the panel edge, fading from
 						// grey 255 to 55 in steps of 10.
-						pen[j] = new Pen(Color.FromArgb(Math.Abs(Convert.ToInt32(255 - j*10)),Math.Abs(Convert.ToInt32(255 - j*10)),Math.Abs(Convert.ToInt32(255 - j*10))));
+						pen[j] = new Pen(Color.FromArgb(Math.Abs(255 - j*10),Math.Abs(255 - j*10),Math.Abs(255 - j*10)));
 						pen[j].Width = 1;
-						rect[j] = new Rectangle(Convert.ToInt32(label1.Left - j - 1),
-														Convert.ToInt32(label1.Top - j - 1), 
-														Convert.ToInt32(label1.Width + 2*j), 
-														Convert.ToInt32(label1.Height + 2 * j));
+						rect[j] = new Rectangle(label1.Left - j - 1,
+														label1.Top - j - 1, 
+														label1.Width + 2*j, 
+														label1.Height + 2 * j);
 						gfx.DrawRectangle(pen[j],rect[j]);
 						pen[j].Dispose();
 					}
@@ -670,13 +669,10 @@ namespace DigitalClockColors
 		{
 			this.FormBorderStyle = FormBorderStyle.None;
 			this.WindowState = FormWindowState.Normal;
-			int taskBarHeight = Screen.PrimaryScreen.Bounds.Height - Screen.PrimaryScreen.WorkingArea.Height;
-			IntPtr hFormBmp = this.Handle;
 			// The window covers the full screen bounds, including the task bar's share. ShowWindow
 			// with 0 then hides the window of class HHTaskBar.
-			MoveWindow(hFormBmp, 0, 0, Screen.PrimaryScreen.Bounds.Width, Screen.PrimaryScreen.Bounds.Height , 1);
-			IntPtr WMPMinBarhWnd = FindWindow("HHTaskBar", null);
-			ShowWindow(WMPMinBarhWnd, 0);
+			MoveWindow(this.Handle, 0, 0, Screen.PrimaryScreen.Bounds.Width, Screen.PrimaryScreen.Bounds.Height , 1);
+			ShowWindow(FindWindow("HHTaskBar", null), 0);
 		}
 
 		private string[] ReadCheckBoxesState ()
