@@ -564,7 +564,7 @@ namespace DigitalClockColors
 					// This measures the height of all digits, so the vertical position does not
 					// depend on the time shown.
 					SizeF numSize = gfxLabel.MeasureString("1234567890", drawFont2);
-					SizeF HHSize_HH_and_colon = gfxLabel.MeasureString(HH, drawFont2);
+					SizeF HHSize_HH = gfxLabel.MeasureString(HH, drawFont2);
 					SizeF HHSize_colon = gfxLabel.MeasureString(" : ", drawFont2);
 					SizeF HHSize_mm = gfxLabel.MeasureString(mm, drawFont2);
 					using (SolidBrush panelBrush = new SolidBrush(Color.FromArgb(checkBox1.Checked.GetHashCode() * red ,checkBox2.Checked.GetHashCode() * green ,checkBox3.Checked.GetHashCode() * blue)))
@@ -572,8 +572,8 @@ namespace DigitalClockColors
 					// Each part is drawn twice: black first, then light grey shifted
 					// 5*factorScreen left and down over it. Hours end at the colon's left edge and
 					// minutes start at its right edge.
-					gfx.DrawString(HH, drawFont2, drawBrush, new RectangleF((Screen.PrimaryScreen.WorkingArea.Width/2)-(HHSize_HH_and_colon.Width+HHSize_colon.Width/2),(Screen.PrimaryScreen.WorkingArea.Height-(numSize.Height*83.0f/100))/2,HHSize_HH_and_colon.Width,HHSize_HH_and_colon.Height));
-					gfx.DrawString(HH, drawFont2, drawBrush2, new RectangleF((Screen.PrimaryScreen.WorkingArea.Width/2)-(HHSize_HH_and_colon.Width+HHSize_colon.Width/2)-(int)(5*factorScreen),(Screen.PrimaryScreen.WorkingArea.Height-(numSize.Height*83.0f/100))/2+(int)(5*factorScreen),HHSize_HH_and_colon.Width,HHSize_HH_and_colon.Height));
+					gfx.DrawString(HH, drawFont2, drawBrush, new RectangleF((Screen.PrimaryScreen.WorkingArea.Width/2)-(HHSize_HH.Width+HHSize_colon.Width/2),(Screen.PrimaryScreen.WorkingArea.Height-(numSize.Height*83.0f/100))/2,HHSize_HH.Width,HHSize_HH.Height));
+					gfx.DrawString(HH, drawFont2, drawBrush2, new RectangleF((Screen.PrimaryScreen.WorkingArea.Width/2)-(HHSize_HH.Width+HHSize_colon.Width/2)-(int)(5*factorScreen),(Screen.PrimaryScreen.WorkingArea.Height-(numSize.Height*83.0f/100))/2+(int)(5*factorScreen),HHSize_HH.Width,HHSize_HH.Height));
 					// The 0.87 factor places the colon slightly higher than the digits, which use
 					// 0.83.
 					gfx.DrawString(" : ", drawFont2, drawBrush,  new RectangleF((Screen.PrimaryScreen.WorkingArea.Width-(HHSize_colon.Width))/2,(Screen.PrimaryScreen.WorkingArea.Height-((numSize.Height*87.0f)/100))/2,HHSize_colon.Width,HHSize_colon.Height));
